@@ -113,7 +113,7 @@ void Show ()
         Console.WriteLine ($"rocket at {rocket.transform.position}");
     foreach (GameObject boom in UnityEngine.Object.FindObjectsOfType<SpriteRenderer> ().Select (r => r.gameObject).Where (o => o.name == "Explosion" && explosions.Add (o)))
         Console.WriteLine ($"explosion at {boom.transform.position}");
-    Console.WriteLine ($"timer: {Scenes.timer.textTimer.text}{(Scenes.timer.objectEndTime.activeSelf ? ", time is up: the spikes close in" : "")}");
+    Console.WriteLine ($"timer: {Scenes.timer.textTimer.text} in {(Scenes.timer.textTimer.color.r > 0.5f ? "white" : "black")}{(Scenes.timer.objectEndTime.activeSelf ? ", time is up: the spikes close in" : "")}");
     if (Scenes.result.imageResultWindow.gameObject.activeSelf)
         Console.WriteLine ($"{Scenes.result.textResultHeader.text} {Scenes.result.textResultScore.text} (buttons: restart, title)");
 }
