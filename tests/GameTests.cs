@@ -56,6 +56,18 @@ public class GameTests
 
     static float Distance (Vector3 a, Vector3 b) => (a - b).magnitude;
 
+    /// <summary>Presses the key until the cursor is off its tile; a shake may draw a zero offset.</summary>
+    static bool Shaken (GearMain cursor, KeyCode key)
+    {
+        for (int i = 0; i < 5; i++)
+        {
+            Hold (1, key);
+            if (Distance (cursor.transform.position, cursor.pathCurrent.transform.position) > 0.5f)
+                return true;
+        }
+        return false;
+    }
+
     [Fact]
     public void TitleResetsTheTallyAndItsButtonsWork ()
     {
@@ -104,10 +116,8 @@ public class GameTests
         GearMain cursor = Scenes.cursors[0];
         Hold (1, KeyCode.W);
         Run (60);
-        Hold (1, KeyCode.W);
-        Hold (1, KeyCode.W);
+        Assert.True (Shaken (cursor, KeyCode.W));
         Assert.Equal ("top", cursor.pathCurrent.gameObject.name);
-        Assert.True (Distance (cursor.transform.position, cursor.pathCurrent.transform.position) > 0.5f);
         Run (60);
         Assert.True (Distance (cursor.transform.position, cursor.pathCurrent.transform.position) < 0.01f);
     }
@@ -146,9 +156,7 @@ public class GameTests
         GearMain cursor = Scenes.cursors[0];
         cursor.pathCurrent = Scenes.tiles[0].First (t => t.intFunction < 0);
         Run (60);
-        Hold (1, KeyCode.Space);
-        Hold (1, KeyCode.Space);
-        Assert.True (Distance (cursor.transform.position, cursor.pathCurrent.transform.position) > 0.5f);
+        Assert.True (Shaken (cursor, KeyCode.Space));
         Hold (30, KeyCode.Space);
         Assert.True (Distance (cursor.transform.position, cursor.pathCurrent.transform.position) < 0.1f);
     }
