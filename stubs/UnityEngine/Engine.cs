@@ -232,10 +232,10 @@ public static class Engine
     /// <summary>Calls the enter messages for each pair of circles that started to overlap.</summary>
     static void Contacts ()
     {
-        List<CircleCollider2D> live = objects.Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<CircleCollider2D> ()).ToList ();
+        CircleCollider2D[] live = Object.FindObjectsOfType<CircleCollider2D> ();
         var now = new HashSet<(CircleCollider2D, CircleCollider2D)> ();
-        for (int i = 0; i < live.Count; i++)
-            for (int j = i + 1; j < live.Count; j++)
+        for (int i = 0; i < live.Length; i++)
+            for (int j = i + 1; j < live.Length; j++)
             {
                 CircleCollider2D a = live[i], b = live[j];
                 Vector3 d = a.transform.position - b.transform.position;
