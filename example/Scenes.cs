@@ -42,7 +42,7 @@ public static class Scenes
     }
 
     /// <summary>A spike whose down axis points at its parent's origin.</summary>
-    static void Spike (GameObject parent, GameObject explosion, float radius, float degrees)
+    static void AddSpike (GameObject parent, GameObject explosion, float radius, float degrees)
     {
         float angle = degrees * System.MathF.PI / 180;
         Spike spike = Add<Spike> ("Spike", parent, radius * System.MathF.Cos (angle), radius * System.MathF.Sin (angle));
@@ -124,15 +124,15 @@ public static class Scenes
             Collider (Add<SpriteRenderer> ("Pillar", pillars, x, 0), 0.5f);
         var spinnerLevel = new GameObject ("Level with a spinner");
         Spinner spinner = Add<Spinner> ("Spinner", spinnerLevel);
-        Spike (spinner.gameObject, explosion, 2.5f, 0);
-        Spike (spinner.gameObject, explosion, 2.5f, 180);
+        AddSpike (spinner.gameObject, explosion, 2.5f, 0);
+        AddSpike (spinner.gameObject, explosion, 2.5f, 180);
         levels.groupLevel = new List<GameObject> { pillars, spinnerLevel };
 
         timer = Add<LevelTimer> ("Timer");
         timer.textTimer = Add<Text> ("Timer text");
         timer.objectEndTime = new GameObject ("End of time");
         for (int i = 0; i < 8; i++)
-            Spike (timer.objectEndTime, explosion, 8, i * 45);
+            AddSpike (timer.objectEndTime, explosion, 8, i * 45);
 
         result = Add<ResultMultiplayer> ("Result");
         result.arrayVehicle = vehicles;
