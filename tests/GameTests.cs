@@ -52,7 +52,7 @@ public class GameTests
         return text.ToString ();
     }
 
-    static int Explosions => Object.FindObjectsOfType<SpriteRenderer> ().Count (r => r.gameObject.name == "Explosion");
+    static Transform[] Explosions => Object.FindObjectsOfType<SpriteRenderer> ().Where (r => r.gameObject.name == "Explosion").Select (r => r.transform).ToArray ();
 
     static float Distance (Vector3 a, Vector3 b) => (a - b).magnitude;
 
@@ -170,7 +170,8 @@ public class GameTests
         Assert.Equal (3.3f, rocket.transform.position.y, 3);
         Assert.Equal (P2.transform.rotation, rocket.transform.rotation);
         Run (80);
-        Assert.Equal ((4, 1), (P1.hitpointsCurrent, Explosions));
+        Assert.Equal ((4, 1), (P1.hitpointsCurrent, Explosions.Length));
+        Assert.True (Distance (Explosions[0].position, P1.transform.position) < 0.6f);
         Assert.Empty (Object.FindObjectsOfType<Rocket> ());
 
         Command (0, 7, 1);
@@ -204,7 +205,7 @@ public class GameTests
         P1.transform.position = new Vector3 (3, -2);
         Command (0, 6, 1);
         Run (20);
-        Assert.Equal (1, Explosions);
+        Assert.Single (Explosions);
         Assert.Empty (Object.FindObjectsOfType<Rocket> ());
     }
 
@@ -241,7 +242,8 @@ public class GameTests
 
         P1.transform.position = spike.transform.position;
         Run (3);
-        Assert.Equal ((4, 1), (P1.hitpointsCurrent, Explosions));
+        Assert.Equal ((4, 1), (P1.hitpointsCurrent, Explosions.Length));
+        Assert.True (Distance (Explosions[0].position, P1.transform.position) < 0.7f);
         P1.transform.position = new Vector3 (0, -4);
         Run (1);
         P1.transform.position = spike.transform.position;
@@ -279,7 +281,7 @@ public class GameTests
         Scenes.levels.groupLevel[1].SetActive (true);
         P1.transform.position = Object.FindObjectsOfType<Spike> ()[0].transform.position;
         Run (1);
-        Assert.Equal ((0, 0), (P1.hitpointsCurrent, Explosions));
+        Assert.Equal ((0, 0), (P1.hitpointsCurrent, Explosions.Length));
     }
 
     [Fact]
