@@ -214,7 +214,7 @@ public static class Engine
     /// <summary>Behaviours on active objects, each checked when it is reached.</summary>
     static IEnumerable<MonoBehaviour> Live () => objects.ToList ()
         .SelectMany (o => o.components.OfType<MonoBehaviour> ().ToList ())
-        .Where (b => b.gameObject.activeInHierarchy && objects.Contains (b.gameObject));
+        .Where (b => b.gameObject.activeInHierarchy);
 
     static void Call (object target, string method, params object[] args) =>
         target.GetType ().GetMethod (method, Flags)?.Invoke (target, args);
