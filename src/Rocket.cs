@@ -16,17 +16,17 @@ public class Rocket : MonoBehaviour
             {
                 // |dot| treats q and -q as the same rotation. For rotations about z it equals
                 // |cos(Δθ/2)|, so 0.5 marks a 120° heading difference.
-                float newVal = Mathf.Abs (Quaternion.Dot (transform.rotation, pv.transform.rotation));
+                float rotationDot = Mathf.Abs (Quaternion.Dot (transform.rotation, pv.transform.rotation));
 
-                // With the shield at exactly 0, or newVal exactly 0.5, neither branch runs and the
-                // rocket is left unchanged.
-                if (pv.shieldDurationCurrent < 0 || pv.shieldDurationCurrent > 0 && newVal < 0.5f)
+                // With the shield at exactly 0, or rotationDot exactly 0.5, neither branch runs and
+                // the rocket is left unchanged.
+                if (pv.shieldDurationCurrent < 0 || pv.shieldDurationCurrent > 0 && rotationDot < 0.5f)
                 {
-                    Debug.Log (newVal);
+                    Debug.Log (rotationDot);
                     pv.TakeDamage ();
                     Detonate ();
                 }
-                else if (pv.shieldDurationCurrent > 0 && newVal > 0.5f)
+                else if (pv.shieldDurationCurrent > 0 && rotationDot > 0.5f)
                 {
                     // Reverses the heading, so the rocket keeps flying the other way.
                     transform.Rotate (Vector3.forward * 180);
