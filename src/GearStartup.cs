@@ -15,13 +15,13 @@ public class GearStartup : MonoBehaviour
         // list is consumed by the removals.
         for (int i = 0; i < 8; i++) // assign a gear path to all function integers [0 -> 7]
         {
-            int currentRandomHolder = Random.Range (0, listPathWithRandomizedFunctions.Count);
-            listPathWithRandomizedFunctions[currentRandomHolder].intFunction = i;
-            if (listPathWithRandomizedFunctions[currentRandomHolder].imageFunctionIcon != null)
+            int randomIndex = Random.Range (0, listPathWithRandomizedFunctions.Count);
+            listPathWithRandomizedFunctions[randomIndex].intFunction = i;
+            if (listPathWithRandomizedFunctions[randomIndex].imageFunctionIcon != null)
             {
-                listPathWithRandomizedFunctions[currentRandomHolder].imageFunctionIcon.sprite = spriteGearFunction[i];
+                listPathWithRandomizedFunctions[randomIndex].imageFunctionIcon.sprite = spriteGearFunction[i];
             }
-            listPathWithRandomizedFunctions.RemoveAt (currentRandomHolder); // remove from list
+            listPathWithRandomizedFunctions.RemoveAt (randomIndex); // remove from list
         }
     }
 }
