@@ -120,8 +120,7 @@ public class PlayerVehicle : MonoBehaviour
         // it.
         if (hitpointsCurrent == 0)
         {
-            SpriteRenderer[] arraySpriteRenderer = GetComponentsInChildren<SpriteRenderer> ();
-            foreach (SpriteRenderer renderer in arraySpriteRenderer)
+            foreach (SpriteRenderer renderer in GetComponentsInChildren<SpriteRenderer> ())
             {
                 Color colorTemp = renderer.color;
                 colorTemp.r *= 0.2f;
